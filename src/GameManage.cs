@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class GameManage : MonoBehaviour
+{
+    public static GameManage instance
+    {
+        get; set;
+    }
+
+    public GameObject _gameWin;
+    public GameObject _gameLose;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public void GameWin()
+    {
+        _gameWin.SetActive(true);
+    }
+}
