@@ -53,7 +53,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
         arrayPriceText[2].text = GameSetting.localPriceArray[5];
         arrayPriceText[3].text = GameSetting.localPriceArray[6];
         arrayPriceText[4].text = GameSetting.localPriceArray[7];
-        arrayPriceText[5].text = GameSetting.localPriceArray[7];
+        arrayPriceText[5].text = GameSetting.localPriceArray[8];
     }
 
     void OnEnable()
@@ -170,7 +170,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
                 GameConstan.AddGem(2500);
                 SoundManager.instance.Sound_BuyIAP();
                 break;
-            case "btnBuyStarterPack":
+            case "com.renvevan.cookingcrazyfoodrestaurant.beststarterpack":
                 GameConstan.AddCoin(4000);
                 GameConstan.AddGem(25);
                 PlayerPrefs.SetInt("is_buy_starter_pack", 1);
@@ -348,6 +348,11 @@ public class IAPManager : MonoBehaviour, IStoreListener
         {
             Debug.Log(string.Format("Success Purchase: Product: '{0}'", args.purchasedProduct.definition.id));
             addCoinGem("com.renvevan.cookingcrazyfoodrestaurant.souschefpack");
+        }
+        else if (String.Equals(args.purchasedProduct.definition.id, "com.renvevan.cookingcrazyfoodrestaurant.beststarterpack", StringComparison.Ordinal))
+        {
+            Debug.Log(string.Format("Success Purchase: Product: '{0}'", args.purchasedProduct.definition.id));
+            addCoinGem("com.renvevan.cookingcrazyfoodrestaurant.beststarterpack");
         }
         else
         {

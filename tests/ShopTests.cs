@@ -8,6 +8,18 @@ public class ShopTests : SceneTest
     const string Pack = "com.renvevan.cookingcrazyfoodrestaurant.";
 
     [Fact]
+    public void StartShowsTheCachedPricesInOrder()
+    {
+        ExampleScene scene = ExampleScene.Build("shop");
+        EngineLoop.RunFrame();
+        for (int i = 0; i < 6; i++)
+        {
+            Assert.Equal(GameSetting.IAP_Currency, scene.shop.arrayCurrencyText[i].text);
+            Assert.Equal(GameSetting.localPriceArray[3 + i], scene.shop.arrayPriceText[i].text);
+        }
+    }
+
+    [Fact]
     public void TheStoresCurrencyAndPricesReplaceThem()
     {
         ExampleScene scene = Answered("shop");
@@ -34,6 +46,18 @@ public class ShopTests : SceneTest
         UnityPurchasing.paymentsAccepted = true;
         scene.Click("masterpack");
         Assert.Equal(new[] { before[0] + 110000, before[1] + 1100, before[2] }, Totals());
+    }
+
+    [Fact]
+    public void ThePaidStarterPackGrantsItsCoinsAndGems()
+    {
+        ExampleScene scene = Answered("shop");
+        PlayerPrefs.SetInt("is_buy_starter_pack", 0);
+        int[] before = Totals();
+        UnityPurchasing.paymentsAccepted = true;
+        scene.Click("btnBuyStarterPack");
+        Assert.Equal(new[] { before[0] + 4000, before[1] + 25, before[2] }, Totals());
+        Assert.Equal(1, PlayerPrefs.GetInt("is_buy_starter_pack"));
     }
 
     [Fact]
