@@ -65,6 +65,14 @@ public class ExampleScene
         return scene;
     }
 
+    // Runs frames until nothing is pending: what was asked of the store has been answered.
+    public static void RunFramesUntilIdle()
+    {
+        while (EngineLoop.RunFrame())
+        {
+        }
+    }
+
     static Text NewText(string name)
     {
         return new GameObject(name).AddComponent<Text>();
@@ -88,9 +96,7 @@ public class ExampleScene
         {
             Console.WriteLine("No button " + name + " on this screen");
         }
-        while (EngineLoop.RunFrame())
-        {
-        }
+        RunFramesUntilIdle();
     }
 
     public void Print(string when)
@@ -126,9 +132,7 @@ public static class Program
         ExampleScene scene = ExampleScene.Build(args[0]);
         EngineLoop.RunFrame();
         scene.Print("before the store answers");
-        while (EngineLoop.RunFrame())
-        {
-        }
+        ExampleScene.RunFramesUntilIdle();
         scene.Print("after the store answers");
         for (int i = 1; i < args.Length; i++)
         {

@@ -14,9 +14,7 @@ public abstract class SceneTest : IDisposable
 
     protected SceneTest()
     {
-        while (EngineLoop.RunFrame())
-        {
-        }
+        ExampleScene.RunFramesUntilIdle();
         UnityPurchasing.paymentsAccepted = false;
         Console.SetOut(output);
     }
@@ -34,9 +32,7 @@ public abstract class SceneTest : IDisposable
     protected static ExampleScene Answered(string screen)
     {
         ExampleScene scene = ExampleScene.Build(screen);
-        while (EngineLoop.RunFrame())
-        {
-        }
+        ExampleScene.RunFramesUntilIdle();
         return scene;
     }
 
