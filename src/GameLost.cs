@@ -3,14 +3,14 @@ using UnityEngine.SceneManagement;
 
 public class GameLost : MonoBehaviour
 {
-    public static GameLost intance
+    public static GameLost instance
     {
         get; set;
     }
 
     void Awake()
     {
-        intance = this;
+        instance = this;
     }
 
     public void BackMap()

@@ -165,7 +165,7 @@ public class IAPManagerBuyLife : MonoBehaviour, IStoreListener
                 }
                 else if (GameManage.instance && GameManage.instance._gameLose.activeInHierarchy)
                 {
-                    GameLost.intance.BackMap();
+                    GameLost.instance.BackMap();
                 }
                 break;
         }
